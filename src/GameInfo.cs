@@ -2,7 +2,6 @@ using Spawns;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 using Waypoints;
 
