@@ -58,7 +58,7 @@ namespace Spawns
             }
             else
             {
-                var ath = Instantiate(Sportman, new Vector3(athleteData.x, athleteData.y), new Quaternion(athleteData.rx, athleteData.y, athleteData.rz, athleteData.rw), transform.parent);
+                var ath = Instantiate(Sportman, new Vector3(athleteData.x, athleteData.y), new Quaternion(athleteData.rx, athleteData.ry, athleteData.rz, athleteData.rw), transform.parent);
                 ath.isFirst = false;
                 ath.Follow(athleteData.ChunkIndex);
                 ath.CurrentFollowIndex = athleteData.FollowIndex;
