@@ -206,14 +206,22 @@ public class GameInfo : MonoBehaviour
 
         for (int i = 0; i < location.Length; i++)
         {
-            if (i >= GameData.athletes.Count || GameData.athletes[i] == null)
+            if (i >= GameData.athletes.Count)
             {
-                GameData.athletes.Add(new AthleteData[fans.Length]);
+                GameData.athletes.Add(new AthleteData[0]);
+            }
+            else if (GameData.athletes[i] == null)
+            {
+                GameData.athletes[i] = new AthleteData[0];
             }
 
-            if (i >= GameData.fans.Count || GameData.athletes[i] == null)
+            if (i >= GameData.fans.Count)
             {
-                GameData.fans.Add(new FanData[fans.Length]);
+                GameData.fans.Add(new FanData[0]);
+            }
+            else if (GameData.fans[i] == null)
+            {
+                GameData.fans[i] = new FanData[0];
             }
         }
 
@@ -409,9 +417,9 @@ public class GameInfo : MonoBehaviour
     {
         LevelUpPopup.IsOpen = false;
         // Level rises before exp is reset, so the bar is rebuilt against the new CostLevel.
+        Money += LevelUpMoney;
         Level++;
         CurrentExp = 0;
-        Money += LevelUpMoney;
 
         ProgressBar.IsLevelUp = false;
     }
@@ -420,9 +428,9 @@ public class GameInfo : MonoBehaviour
     {
         LevelUpPopup.IsOpen = false;
         
+        Money += LevelUpMoney * 2;
         Level++;
         CurrentExp = 0;
-        Money += LevelUpMoney * 2;
 
         ProgressBar.IsLevelUp = false;
     }

@@ -16,9 +16,10 @@ public class StadiumTests : IDisposable
 
     public void Dispose() => Directory.Delete(folder, true);
 
-    private GameInfo Start()
+    private GameInfo Start(int location = 0)
     {
         var scene = Stadium.Build();
+        scene.transform.GetComponentsInChildren<GameInfo>()[0].CurrentLocation = location;
         Application.persistentDataPath = folder;
         Player.Load(scene);
         return GameInfo.current;
@@ -123,16 +124,15 @@ public class StadiumTests : IDisposable
         Assert.True(game.LevelUpPopup.IsOpen);
         Assert.Equal("1", Text("ProgressBarLevel"));
         Assert.Equal("$29", Text("LevelUpAmount"));
-        // Collecting raises the level first, so it pays the new level's LevelUpMoney (35 at level 2).
         Run("click LevelUpCollect");
-        Assert.Equal((2L, 0f, 74f, false, false), (game.Level, game.CurrentExp, game.Money, game.LevelUpPopup.IsOpen, game.ProgressBar.IsLevelUp));
+        Assert.Equal((2L, 0f, 68f, false, false), (game.Level, game.CurrentExp, game.Money, game.LevelUpPopup.IsOpen, game.ProgressBar.IsLevelUp));
         Assert.Equal("2", Text("ProgressBarLevel"));
 
         game.MoneyUp(49);
         Assert.False(game.ProgressBar.IsLevelUp);
         game.MoneyUp(1);
         Run("click ProgressBar", "click LevelUpX2");
-        Assert.Equal((3L, 74f + 50 + 2 * 42), (game.Level, game.Money));
+        Assert.Equal((3L, 68f + 50 + 2 * 35), (game.Level, game.Money));
     }
 
     [Fact]
@@ -237,6 +237,14 @@ public class StadiumTests : IDisposable
         Assert.Empty(GameObject.FindGameObjectsWithTag("Help"));
         Assert.False(game.AthleteButton.isFirst || game.ProgressBar.isFirst || game.StadiumButtom.isFirst);
         Assert.False(game.BackRewardPopup.IsOpen);
+
+        // A location never played starts empty, and saving there keeps location 0's stands.
+        Player.Focus(false);
+        game = Start(1);
+        Assert.Equal((0, 0), (game.GetComponentsInChildren<Sportman>().Length, game.GetComponentsInChildren<Fan>().Length));
+        Player.Focus(false);
+        game = Start();
+        Assert.Equal(saved, Snapshot());
     }
 
     [Fact]
