@@ -98,7 +98,7 @@ public class Button : MonoBehaviour
             {
                 var particle = Instantiate(Particles, transform);
                 particle.Play();
-                Destroy(particle, particle.startLifetime);
+                Destroy(particle.gameObject, particle.startLifetime);
             }
         }
     }

@@ -39,7 +39,7 @@ namespace Spawns
             }
             else
             {
-                CurrentTime += Time.fixedDeltaTime;
+                CurrentTime += Time.deltaTime;
             }
         }
 
