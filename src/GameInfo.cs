@@ -73,7 +73,7 @@ public class GameInfo : MonoBehaviour
 
         ProgressBar.CallbackLvlUpClick = OpenLevelPopup;
         // All four buttons share one handler, which switches on the button's object name.
-        PriceButton.OnClick = SpeedButton.OnClick = AthleteButton.OnClick = FansButton.OnClick = LactionInfoLevelUpHandler;
+        PriceButton.OnClick = SpeedButton.OnClick = AthleteButton.OnClick = FansButton.OnClick = LocationInfoLevelUpHandler;
 
         // There is one location per scene in build settings. Every level starts at 1, and location
         // i unlocks at player level i*10 (location 2 at 20).
@@ -268,7 +268,7 @@ public class GameInfo : MonoBehaviour
     /// The level rises only if Buy succeeds, and the event is logged either way. At level 100 the
     /// handler returns early, with no log and no refresh.
     /// </summary>
-    private void LactionInfoLevelUpHandler(string name)
+    private void LocationInfoLevelUpHandler(string name)
     {
         Debug.Log(name);
         switch (name)
@@ -406,14 +406,14 @@ public class GameInfo : MonoBehaviour
 
     private void OpenLevelPopup()
     {
-        LevelUpPopup.CallbackCollect = YouCanLevelUp;
-        LevelUpPopup.CallbackCollectX2 = YouCanLevelUpX2;
+        LevelUpPopup.CallbackCollect = LevelUpCollect;
+        LevelUpPopup.CallbackCollectX2 = LevelUpCollectX2;
         LevelUpPopup.IsOpen = true;
         LevelUpPopup.Amount = LevelUpMoney;
 
     }
 
-    private void YouCanLevelUp()
+    private void LevelUpCollect()
     {
         LevelUpPopup.IsOpen = false;
         // Level rises before exp is reset, so the bar is rebuilt against the new CostLevel.
@@ -424,7 +424,7 @@ public class GameInfo : MonoBehaviour
         ProgressBar.IsLevelUp = false;
     }
 
-    private void YouCanLevelUpX2()
+    private void LevelUpCollectX2()
     {
         LevelUpPopup.IsOpen = false;
         

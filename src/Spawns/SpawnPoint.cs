@@ -15,14 +15,14 @@ namespace Spawns
         public int CurrentMaxSprotmans;
         public int CurrentSportmans;
         private float RolledSpawnTime;
-        private WaypointFollower Sportman;
+        private WaypointFollower PrefabSportman;
         private float CurrentTime;
 
         void Awake()
         {
             RolledSpawnTime = SimpleMath.GetRandomNumber(MinSpawnTime, MaxSpawnTime);
             CurrentTime = 0f;
-            Sportman = Resources.Load<WaypointFollower>("Sportmans/Sportman");
+            PrefabSportman = Resources.Load<WaypointFollower>("Sportmans/Sportman");
         }
 
         void Update()
@@ -47,7 +47,7 @@ namespace Spawns
         {
             if (athleteData == null)
             {
-                var ath = Instantiate(Sportman, transform.position, Quaternion.identity, transform.parent);
+                var ath = Instantiate(PrefabSportman, transform.position, Quaternion.identity, transform.parent);
                 // Only the athlete spawned while the count is zero is marked first.
                 ath.isFirst = CurrentSportmans == 0;
                 var rolled = SimpleMath.GetRandomNumber(0f, ath.ChunksLength);
@@ -58,7 +58,7 @@ namespace Spawns
             }
             else
             {
-                var ath = Instantiate(Sportman, new Vector3(athleteData.x, athleteData.y), new Quaternion(athleteData.rx, athleteData.ry, athleteData.rz, athleteData.rw), transform.parent);
+                var ath = Instantiate(PrefabSportman, new Vector3(athleteData.x, athleteData.y), new Quaternion(athleteData.rx, athleteData.ry, athleteData.rz, athleteData.rw), transform.parent);
                 ath.isFirst = false;
                 ath.Follow(athleteData.ChunkIndex);
                 ath.CurrentFollowIndex = athleteData.FollowIndex;
