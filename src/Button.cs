@@ -183,7 +183,7 @@ public class Button : MonoBehaviour
         mousePosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         if (Input.GetMouseButtonUp(0))
         {
-            if ((GetComponent<Renderer>()).bounds.Contains(new Vector2(mousePosition.x, mousePosition.y)))
+            if (GetComponent<Renderer>().bounds.Contains(new Vector2(mousePosition.x, mousePosition.y)))
             {
                 if (Help != null && isFirst)
                 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Waypoints;
 
 /// <summary>
 /// Seated fan that plays one of 18 animator states, fan_0 to fan_17.

@@ -121,9 +121,9 @@ public class GameInfo : MonoBehaviour
             if (Time.realtimeSinceStartup < 5)
             {
                 BackRewardAmount = 0;
-                // FILETIME ticks are 100 ns: dividing by 10^7 gives seconds and by 60 gives whole
-                // minutes. The total is capped at 1440 (one day).
-                var mins = (CurrentTime.ToFileTimeUtc() - GameData.LastTime) / 1000 / 1000 / 10/60;
+                // FILETIME ticks are 100 ns, as TimeSpan's are, so this gives whole minutes. The
+                // total is capped at 1440 (one day).
+                var mins = (CurrentTime.ToFileTimeUtc() - GameData.LastTime) / TimeSpan.TicksPerMinute;
                 mins = mins > 1440 ? 1440 : mins;
                
                 for (int i = 0; i < location.Length; i++)
@@ -149,7 +149,7 @@ public class GameInfo : MonoBehaviour
         }
         else
         {
-            Enhance.LogEvent($"First start");
+            Enhance.LogEvent("First start");
             Level = 1;
             CurrentExp = 0;
             Money = 0;
@@ -523,7 +523,7 @@ public class GameInfo : MonoBehaviour
     {
         var SellPerSec = 5 * location[locationIndex].PriceLevel * (long)Mathf.Pow(2, locationIndex);
         var PricePerFans = location[locationIndex].PriceLevel * (long)Mathf.Pow(2, locationIndex);
-        return (((location[locationIndex].AthleteLevel * SellPerSec) * (1.5f + 3.5f * (location[locationIndex].SpeedLevel / 100f)) + (((location[locationIndex].FansLevel - 1)) * PricePerFans * 12)) / 60);
+        return (location[locationIndex].AthleteLevel * SellPerSec * (1.5f + 3.5f * (location[locationIndex].SpeedLevel / 100f)) + (location[locationIndex].FansLevel - 1) * PricePerFans * 12) / 60;
     }
 
     float EarnTime;
